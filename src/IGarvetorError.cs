@@ -1,0 +1,7 @@
+namespace GARVETOR
+{
+    internal interface IGarvetorError
+    {
+        void onError(int errCode);
+    }
+}

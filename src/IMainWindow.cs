@@ -1,0 +1,7 @@
+namespace GARVETOR
+{
+    internal interface IMainWindow
+    {
+        void InitializeComponent();
+    }
+}
