@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Text;
 using System.Threading;
-using GARVETOR;
 using GARVETOR.Stubs;
 using Xunit;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
-using GARVETOR;
 using GARVETOR.Stubs;
 using Xunit;
 

@@ -18,9 +18,9 @@ namespace GARVETOR.Stubs
 	/// </summary>
 	public class garvetor_unit
 	{
-		public const uint STS_WRONG_CMD = 0x200;
-		public const uint STS_DEMO = 0x800;
-		public const uint STS_POWER = 0x2000;
+		private const uint STS_WRONG_CMD = 0x200;
+		private const uint STS_DEMO = 0x800;
+		private const uint STS_POWER = 0x2000;
 
 		public string dev_info = "GVTR-3-E-045A-1.1.015";
 		public Dictionary<string, string> cfg = new Dictionary<string, string>();
@@ -161,7 +161,7 @@ namespace GARVETOR.Stubs
 		//
 		// 1行分のコマンド ("cmd args" / "N cmd args", N = 0 はブロードキャスト)
 		//
-		public void on_line(string line)
+		private void on_line(string line)
 		{
 			string[] p = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			int id;
