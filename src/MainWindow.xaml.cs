@@ -79,11 +79,11 @@ namespace GARVETOR
                 garvetor_information.statusString = "";
             }
 
-            if (garvetor_information.cmdString != null && !cmd_cmd.Equals(garvetor_information.cmdString))
+            if (garvetor_information.cmdString != null && !cmd_cmd.Text.Equals(garvetor_information.cmdString))
             {
                 cmd_cmd.Text = garvetor_information.cmdString;
             }
-            if (!cmd_res.Equals(garvetor_information.resString))
+            if (!cmd_res.Text.Equals(garvetor_information.resString))
             {
                 cmd_res.Text = garvetor_information.resString;
             }
@@ -204,14 +204,18 @@ namespace GARVETOR
             }
             catch
             {
+            }
+            finally
+            {
                 if (!garvetor_information.comPort.IsOpen)
                 {
-                    garvetor_information.statusString = "Success to close serial port : " + com_ports.SelectedIndex + ".";
+                    garvetor_information.statusString = "Success to close serial port : " + com_ports.SelectedValue + ".";
                     garvetor_information.statusMode = 1;
                 }
                 else
                 {
                     garvetor_information.statusString = "Failed to close serial port : " + com_ports.SelectedValue + ".";
+                    garvetor_information.statusMode = 2;
                 }
             }
 
@@ -253,7 +257,7 @@ namespace GARVETOR
                     try
                     {
                         int id = int.Parse(parts[0]);
-                        if (id > 0 && id <= 16)
+                        if (id > 0 && id <= 32)
                         {
                             string command = cmd_line.Text.Substring(parts[0].Length + 1);
                             garvetor_information.get_info(id).sendCommand(command);

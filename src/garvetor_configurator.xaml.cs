@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -501,7 +502,7 @@ namespace GARVETOR {
                     garvetor_information.statusMode = 2;
                 }
                 if (info.cra != val) {
-                    info.sendCommand("cfg cra=" + val.ToString("f2"));
+                    info.sendCommand("cfg cra=" + val.ToString("f2", CultureInfo.InvariantCulture));
                 }
 
                 param_cra.Text = val.ToString("f2");
@@ -541,7 +542,7 @@ namespace GARVETOR {
                     garvetor_information.statusMode = 2;
                 }
                 if (info.crn != val) {
-                    info.sendCommand("cfg crn=" + val.ToString("f2"));
+                    info.sendCommand("cfg crn=" + val.ToString("f2", CultureInfo.InvariantCulture));
                 }
 
                 param_crn.Text = val.ToString("f2");
@@ -581,7 +582,7 @@ namespace GARVETOR {
                     garvetor_information.statusMode = 2;
                 }
                 if (info.crh != val) {
-                    info.sendCommand("cfg crh=" + val.ToString("f2"));
+                    info.sendCommand("cfg crh=" + val.ToString("f2", CultureInfo.InvariantCulture));
                 }
 
                 param_crh.Text = val.ToString("f2");
@@ -1422,7 +1423,7 @@ namespace GARVETOR {
                     garvetor_information.statusMode = 2;
                 }
                 if (info.eratio != val) {
-                    info.sendCommand("cfg eratio=" + val.ToString("f"));
+                    info.sendCommand("cfg eratio=" + val.ToString("f", CultureInfo.InvariantCulture));
                 }
 
                 param_eratio.Text = val.ToString("f2");
@@ -1462,7 +1463,7 @@ namespace GARVETOR {
                     garvetor_information.statusMode = 2;
                 }
                 if (info.esds != val) {
-                    info.sendCommand("cfg esds=" + val.ToString("f"));
+                    info.sendCommand("cfg esds=" + val.ToString("f", CultureInfo.InvariantCulture));
                 }
 
                 param_esds.Text = val.ToString("f2");
@@ -1502,7 +1503,7 @@ namespace GARVETOR {
                     garvetor_information.statusMode = 2;
                 }
                 if (info.zcr != val) {
-                    info.sendCommand("cfg zcr=" + val.ToString("f2"));
+                    info.sendCommand("cfg zcr=" + val.ToString("f2", CultureInfo.InvariantCulture));
                 }
 
                 param_zcr.Text = val.ToString("f2");
@@ -1774,11 +1775,13 @@ namespace GARVETOR {
 
                 info.sendCommand("shake start spos=" + spos.ToString("d")
                                   + " epos=" + epos.ToString("d")
-                                  + " freq=" + freq.ToString("f")
+                                  + " freq=" + freq.ToString("f", CultureInfo.InvariantCulture)
                                   + " cycles=" + time.ToString("d")
                                   );
             }
             catch {
+                garvetor_information.statusString = "error shake parameter.";
+                garvetor_information.statusMode = 2;
             }
         }
 
@@ -1791,11 +1794,13 @@ namespace GARVETOR {
 
                 info.sendCommand("shake start spos=" + spos.ToString("d")
                                   + " epos=" + epos.ToString("d")
-                                  + " freq=" + freq.ToString("f")
+                                  + " freq=" + freq.ToString("f", CultureInfo.InvariantCulture)
                                   + " time=" + time.ToString("d")
                                   );
             }
             catch {
+                garvetor_information.statusString = "error shake parameter.";
+                garvetor_information.statusMode = 2;
             }
         }
 
@@ -1804,44 +1809,44 @@ namespace GARVETOR {
         }
 
         private void btn_nmos1_Click(object sender, RoutedEventArgs e) {
-            int val = Int32.Parse(nmos1_value.Text);
-            if(val >= 0 && val <= 255)
+            int val;
+            if(Int32.TryParse(nmos1_value.Text, out val) && val >= 0 && val <= 255)
             {
                 info.sendCommand("nmos1 " + val.ToString("d"));
             }
         }
 
         private void btn_sv1_Click(object sender, RoutedEventArgs e) {
-            int val = Int32.Parse(nmos1_value.Text);
-            if (val >= 0 && val <= 255) {
+            int val;
+            if (Int32.TryParse(nmos1_value.Text, out val) && val >= 0 && val <= 255) {
                 info.sendCommand("sv1 " + val.ToString("d"));
             }
         }
 
         private void btn_nmos2_Click(object sender, RoutedEventArgs e) {
-            int val = Int32.Parse(nmos2_value.Text);
-            if (val >= 0 && val <= 255) {
+            int val;
+            if (Int32.TryParse(nmos2_value.Text, out val) && val >= 0 && val <= 255) {
                 info.sendCommand("nmos2 " + val.ToString("d"));
             }
         }
 
         private void btn_sv2_Click(object sender, RoutedEventArgs e) {
-            int val = Int32.Parse(nmos2_value.Text);
-            if (val >= 0 && val <= 255) {
+            int val;
+            if (Int32.TryParse(nmos2_value.Text, out val) && val >= 0 && val <= 255) {
                 info.sendCommand("sv2 " + val.ToString("d"));
             }
         }
 
         private void btn_nmos3_Click(object sender, RoutedEventArgs e) {
-            int val = Int32.Parse(nmos3_value.Text);
-            if (val >= 0 && val <= 255) {
+            int val;
+            if (Int32.TryParse(nmos3_value.Text, out val) && val >= 0 && val <= 255) {
                 info.sendCommand("nmos3 " + val.ToString("d"));
             }
         }
 
         private void btn_sv3_Click(object sender, RoutedEventArgs e) {
-            int val = Int32.Parse(nmos3_value.Text);
-            if (val >= 0 && val <= 255) {
+            int val;
+            if (Int32.TryParse(nmos3_value.Text, out val) && val >= 0 && val <= 255) {
                 info.sendCommand("sv3 " + val.ToString("d"));
             }
         }
@@ -2120,21 +2125,21 @@ namespace GARVETOR {
         public void update_cra() {
             if (cra != info.cra) {
                 cra = info.cra;
-                param_cra.Text = cra.ToString("f1");
+                param_cra.Text = cra.ToString("f2");
             }
         }
 
         public void update_crn() {
             if (crn != info.crn) {
                 crn = info.crn;
-                param_crn.Text = crn.ToString("f1");
+                param_crn.Text = crn.ToString("f2");
             }
         }
 
         public void update_crh() {
             if (crh != info.crh) {
                 crh = info.crh;
-                param_crh.Text = crh.ToString("f1");
+                param_crh.Text = crh.ToString("f2");
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -103,6 +104,22 @@ namespace GARVETOR.Tests
 				serial_bus.wait(() => info.isCfg);
 				Assert.Equal(1500f, info.spd);
 				Assert.Equal(20000f, info.acc);
+
+				// 小数点がカンマのロケールでも機体とは "." でやり取りする
+				CultureInfo culture = CultureInfo.CurrentCulture;
+				CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				try
+				{
+					info.isCfg = false;
+					Assert.True(info.sendCommand("cfg cra=1.25"));
+					serial_bus.wait(() => info.isCfg);
+					Assert.Equal(1.25f, info.cra);
+				}
+				finally
+				{
+					CultureInfo.DefaultThreadCurrentCulture = null;
+					CultureInfo.CurrentCulture = culture;
+				}
 
 				// sav は機体の書き込みに時間がかかるので長めに待つ
 				info.sendCommand("sav");

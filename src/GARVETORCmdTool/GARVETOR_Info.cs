@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Runtime.InteropServices;
 
@@ -740,7 +741,7 @@ namespace GARVETOR
                             {
                                 try
                                 {
-                                    this.spd = float.Parse(kv[1]);
+                                    this.spd = float.Parse(kv[1], CultureInfo.InvariantCulture);
                                 }
                                 catch
                                 {
@@ -752,7 +753,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.acc = float.Parse(kv[1]);
+									this.acc = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -764,7 +765,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.dec = float.Parse(kv[1]);
+									this.dec = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -776,7 +777,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.cra = float.Parse(kv[1]);
+									this.cra = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -788,7 +789,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.crn = float.Parse(kv[1]);
+									this.crn = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -800,7 +801,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.crh = float.Parse(kv[1]);
+									this.crh = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -1052,7 +1053,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.zsd = float.Parse(kv[1]);
+									this.zsd = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -1076,7 +1077,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.zcr = float.Parse(kv[1]);
+									this.zcr = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -1233,7 +1234,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.eratio = float.Parse(kv[1]);
+									this.eratio = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -1245,7 +1246,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									this.esds = float.Parse(kv[1]);
+									this.esds = float.Parse(kv[1], CultureInfo.InvariantCulture);
 								}
 								catch
 								{
@@ -1297,7 +1298,7 @@ namespace GARVETOR
 								}
 								catch
 								{
-									this.res = 10000;
+									this.res = 1000;
 								}
 							}
 						}
@@ -1472,7 +1473,7 @@ namespace GARVETOR
 								{
 									try
 									{
-										float val = float.Parse(ac[1]);
+										float val = float.Parse(ac[1], CultureInfo.InvariantCulture);
 										if (val < -192000 || val > 192000)
 										{
 											chk = false;
@@ -1488,7 +1489,7 @@ namespace GARVETOR
 								{
 									try
 									{
-										float val = float.Parse(ac[1]);
+										float val = float.Parse(ac[1], CultureInfo.InvariantCulture);
 										if (val < 0 || val > 192000000)
 										{
 											chk = false;
@@ -1504,7 +1505,7 @@ namespace GARVETOR
 								{
 									try
 									{
-										float val = float.Parse(ac[1]);
+										float val = float.Parse(ac[1], CultureInfo.InvariantCulture);
 										if (val < 0 || val > 192000000)
 										{
 											chk = false;
@@ -1605,7 +1606,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < -192000 || val > 192000)
 									{
 										chk = false;
@@ -1625,7 +1626,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < 0 || val > 192000000)
 									{
 										chk = false;
@@ -1645,7 +1646,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < 0 || val > 192000000)
 									{
 										chk = false;
@@ -1665,7 +1666,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < 0 || val > CUR_MAX)
 									{
 										chk = false;
@@ -1685,7 +1686,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < 0 || val > CUR_MAX)
 									{
 										chk = false;
@@ -1705,7 +1706,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < 0 || val > CUR_MAX)
 									{
 										chk = false;
@@ -2125,7 +2126,7 @@ namespace GARVETOR
 							{
 								try
 								{
-									float val = float.Parse(cfg[1]);
+									float val = float.Parse(cfg[1], CultureInfo.InvariantCulture);
 									if (val < -192000 || val > 192000)
 									{
 										chk = false;
