@@ -237,13 +237,13 @@ namespace GARVETOR
         private void cmd_mode_Checked(object sender, RoutedEventArgs e)
         {
             cmd_box.Visibility = Visibility.Visible;
-            garvetor_information.cmdMode = 1;
+            garvetor_information.cmdMode = garvetor_information.CMD_MODE_CMDLINE;
         }
 
         private void cmd_mode_Unchecked(object sender, RoutedEventArgs e)
         {
             cmd_box.Visibility = Visibility.Collapsed;
-            garvetor_information.cmdMode = 0;
+            garvetor_information.cmdMode = garvetor_information.CMD_MODE_NORMAL;
         }
 
         private void TextBox_KeyDown(object sender, KeyEventArgs e)

@@ -260,7 +260,7 @@ namespace GARVETOR {
                 {
                     this.Visibility = Visibility.Visible;
                     garvetor_devinfo.Text = info.devInfo;
-                    if(garvetor_information.cmdMode == 0)
+                    if(garvetor_information.cmdMode == garvetor_information.CMD_MODE_NORMAL)
                     {
                         info.sendCommand("cfg");
                         info.isCfg = false;

@@ -308,7 +308,7 @@ namespace GARVETOR
 
 					for (int i = 0; i < size; i++)
 					{
-						if ((i >= 3) && (i <= size - 4) && (res[2] != 2))
+						if ((i >= 3) && (i <= size - 4) && (res[2] != DSM_CMD_STS))
 						{
 							sb.Append((char)res[i]);
 							if (i == size - 4)
@@ -551,7 +551,7 @@ namespace GARVETOR
 			//
 			switch (resId)
 			{
-				case 0x01:		// デバイス情報応答
+				case DSM_CMD_DEV:		// デバイス情報応答
 					{
 						devInfo = System.Text.Encoding.Default.GetString(res, 3, res_size - 6);
 
@@ -643,7 +643,7 @@ namespace GARVETOR
 					}
 					break;
 
-				case 0x02:		// 情報取得（シミュレータ）
+				case DSM_CMD_STS:		// 情報取得（シミュレータ）
 					{
 						//速度
 						byte[] tmp_byte = new byte[5];
@@ -667,7 +667,7 @@ namespace GARVETOR
 					}
 					break;
 
-				case 0x03:		// 設定取得
+				case DSM_CMD_GET_CFG:		// 設定取得
 					{
 						string gv = System.Text.Encoding.Default.GetString(res, 3, res_size - 6);
 
@@ -1308,7 +1308,7 @@ namespace GARVETOR
 					}
 					break;
 
-				case 0x04:		// デモパターン応答
+				case DSM_CMD_GET_DEMO:		// デモパターン応答
 					{
 						string gv = System.Text.Encoding.Default.GetString(res, 3, res_size - 6);
 
