@@ -29,7 +29,7 @@ namespace GARVETOR
         private SolidColorBrush sbar_color_success = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF007F00"));
         private SolidColorBrush sbar_color_fault = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF7F0000"));
 
-        private static Thread serial_port_thread = new Thread(new ParameterizedThreadStart(serial_port_thread_process));
+        private static Thread serial_port_thread = new Thread(serial_port_thread_process);
 
         private static bool isSerialPortThreadRunning { get; set; }
 
@@ -253,7 +253,7 @@ namespace GARVETOR
                 bool wrongCommand = false;
                 if (com_mode.SelectedIndex > 0)
                 {
-                    string[] parts = cmd_line.Text.Split(new char[] { ' ' });
+                    string[] parts = cmd_line.Text.Split(' ');
                     try
                     {
                         int id = int.Parse(parts[0]);
@@ -308,7 +308,7 @@ namespace GARVETOR
                 {
                     ports[i] = int.Parse(names[i].Substring(3));
                 }
-                Array.Sort<int>(ports);
+                Array.Sort(ports);
 
                 selected = com_ports.SelectedIndex;
                 com_ports.Items.Clear();
@@ -385,13 +385,13 @@ namespace GARVETOR
                 Console.WriteLine(ex.ToString());
             }
 
-            timer.Tick += new EventHandler(timer_Tick);
+            timer.Tick += timer_Tick;
             timer.Interval = TimeSpan.FromSeconds(0.2);
             timer.Start();
 
             try
             {
-                (PresentationSource.FromVisual(this) as HwndSource).AddHook(new HwndSourceHook(WndProc));
+                (PresentationSource.FromVisual(this) as HwndSource).AddHook(WndProc);
             }
             catch
             {

@@ -26,9 +26,9 @@ namespace GARVETOR
 
 		// 基板の種類 / ファーム種別 / バージョン
 		public byte v_ctrl;
-		public byte v_type = (byte)0xff;
+		public byte v_type = 0xff;
 		public byte v_nmos;
-		public byte v_mcs = (byte)0xff;
+		public byte v_mcs = 0xff;
 		public int v_ver;
 
 		// EEPROMモード
@@ -266,7 +266,7 @@ namespace GARVETOR
 		//
 		public static void com_data_parse(byte data)
 		{
-			if (data == (byte)0xff)
+			if (data == 0xff)
 			{
 				recieveBufferSize = 0;
 				recieveBuffer[recieveBufferSize++] = data;
@@ -276,7 +276,7 @@ namespace GARVETOR
 				// 終端を受信しないままバッファが一杯になった場合はフレームを破棄
 				recieveBufferSize = 0;
 			}
-			else if (data == (byte)0xfe)
+			else if (data == 0xfe)
 			{
 				recieveBuffer[recieveBufferSize++] = data;
 				on_message(recieveBuffer, recieveBufferSize);
@@ -437,7 +437,6 @@ namespace GARVETOR
 			{
 				if (reslist.Count > 0)
 				{
-					byte[] rD = reslist[0];
 					reslist.RemoveAt(0);
 				}
 			}
@@ -560,7 +559,7 @@ namespace GARVETOR
 
 						if ("VCTRL".Equals(devInfo.Substring(0, 5)))
 						{
-							v_ctrl = (byte)1;
+							v_ctrl = 1;
 
 							cnt = 1;
 						}
@@ -603,7 +602,7 @@ namespace GARVETOR
 						cnt += 1;
 						if ("025".Equals(devInfo.Substring(cnt, 3)))
 						{
-							this.CUR_MAX = (float)2.5;
+							this.CUR_MAX = 2.5f;
 
 							if (v_type < 3)
 							{
@@ -617,7 +616,7 @@ namespace GARVETOR
 						else
 						if ("045".Equals(devInfo.Substring(cnt, 3)))
 						{
-							this.CUR_MAX = (float)4.5;
+							this.CUR_MAX = 4.5f;
 							v_mcs = 1;
 						}
 						else
