@@ -13,7 +13,7 @@ using System.Windows.Threading;
 
 namespace GARVETOR
 {
-    public partial class MainWindow : Window, IMainWindow
+    public partial class MainWindow : Window, IComponentConnector
     {
         public const int WM_DEVICE_CHANGE = 537;
         public const int DBT_DEVICEARRIVAL = 32768;

@@ -1,7 +1,0 @@
-namespace GARVETOR
-{
-    internal interface IMainWindow
-    {
-        void InitializeComponent();
-    }
-}
