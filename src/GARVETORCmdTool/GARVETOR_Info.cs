@@ -230,7 +230,7 @@ namespace GARVETOR
         //
         // コマンド送信
         //
-		private static void _sendCmd(string cmd, bool flg)
+		private static void _sendCmd(string cmd, bool flgWaitRes)
 		{
 			if (comPort.IsOpen)
 			{
@@ -253,7 +253,7 @@ namespace GARVETOR
 					cmdString = cmd;
 					resString = "";
 					waitResTimer.start(wt);
-					flagWaitingRes = flg;
+					flagWaitingRes = flgWaitRes;
 				}
 				catch
 				{
@@ -450,7 +450,7 @@ namespace GARVETOR
 			if (!flagWaitingRes)
 			{
 				string cmd = null;
-				bool flgNotRetry = true;
+				bool flgWaitRes = true;
 
 				if (broadcastList.Count > 0)
 				{
@@ -459,7 +459,7 @@ namespace GARVETOR
 					{
 						cmd = broadcastList[0];
 						broadcastList.RemoveAt(0);
-						flgNotRetry = false;
+						flgWaitRes = false;
 					}
 				}
 				else
@@ -492,7 +492,7 @@ namespace GARVETOR
 
 				if (cmd != null)
 				{
-					_sendCmd(cmd, flgNotRetry);
+					_sendCmd(cmd, flgWaitRes);
 					retryCnt = 0;
 					return;
 				}
